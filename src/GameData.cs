@@ -9,7 +9,7 @@ public class GameData
     public string token;
 
     public Config config;
-    public PlayerInfo playerInfo;
+    public PlayerInfo playerInfo = new PlayerInfo();
     public Data data = new Data();
     public List<ReceiveRewards> finger_tap = new List<ReceiveRewards>();
     public List<Wheel> wheel_term = new List<Wheel>();

@@ -60,7 +60,7 @@ public class SharedPreUtils
       return  PlayerPrefs.GetFloat(key, def);
     }
 
-    public int getInt(String key, int def)
+    public int getInt(String key, int def = 0)
     {
        return PlayerPrefs.GetInt(key, def);
     }
