@@ -43,10 +43,15 @@ public static class Scene
         Panel<LoginUI>(canvas, "LoginUI", false);
 
         MainUI main = canvas.transform.Find("MainUI").GetComponent<MainUI>();
+        foreach (Component money in new Component[] { main.redMoneyText, main.redCashOutBtn, main.goldMoneyText, main.goldCashOutBtn })
+        {
+            money.transform.SetParent(main.withdrawObj.transform, false);
+        }
         main.hand.SetActive(false);
         main.receiveScroll.gameObject.SetActive(false);
         foreach (RandomRewardBtn bubble in main.bubbleArr)
         {
+            bubble.transform.SetParent(main.bubbleParent.transform, false);
             bubble.gameObject.SetActive(false);
         }
 

@@ -57,11 +57,13 @@ public static class Game
     }
 
     /// <summary>
-    /// Runs frames until the main screen shows its board, as a signed-in start does.
+    /// Runs frames until the main screen shows its board, as a signed-in start does; approve false
+    /// leaves review mode before anything starts.
     /// </summary>
-    public static void SignIn(bool keepPrefs = false)
+    public static void SignIn(bool keepPrefs = false, bool approve = true)
     {
         Load(keepPrefs);
+        GameManager.GetInstance().isApprove = approve;
         for (int i = 0; i < 20 && !Board(); i++)
         {
             FrameDriver.Run(1f);
@@ -73,6 +75,11 @@ public static class Game
     {
         GameManager game = GameManager.GetInstance();
         return game.StarList[game.MAX_ROW - 1, 0] != null;
+    }
+
+    public static GameObject Find(string path)
+    {
+        return Program.Find(path);
     }
 
     public static MainUI Main
