@@ -52,6 +52,7 @@ public class GameManager : MonoBehaviour {
     private void Awake()
     {
         instance = this;
+        AddBtnListener();
         // The grid is sized from the inspector values at Awake, so changing MAX_ROW or MAX_COL
         // later does not resize StarList.
         StarList = new Star[MAX_ROW, MAX_COL];

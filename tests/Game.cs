@@ -41,6 +41,7 @@ public static class Game
                 }
             }
         }
+        AnyThinkAds.Api.ATSDKAPI.Reset();
         FrameDriver.LoadScene(Scene.Build());
         FrameDriver.Step();
         errors = FrameDriver.ExceptionCount;
@@ -80,6 +81,23 @@ public static class Game
     public static GameObject Find(string path)
     {
         return Program.Find(path);
+    }
+
+    public static GameData Data
+    {
+        get { return GameManager.GetInstance().GetGameData(); }
+    }
+
+    /// <summary>
+    /// The text of the toast on screen, or null.
+    /// </summary>
+    public static string Toast
+    {
+        get
+        {
+            ToastUI[] toasts = GameCtrl.GetInstance().canvas.GetComponentsInChildren<ToastUI>(true);
+            return toasts.Length == 0 ? null : toasts[toasts.Length - 1].textContent.text;
+        }
     }
 
     public static MainUI Main

@@ -51,6 +51,7 @@ namespace AnyThinkAds.Api
         protected void Show(string placementId)
         {
             slots.Show(placementId, "",
+                info => listener?.onInterstitialAdClick(placementId, info),
                 info => listener?.onInterstitialAdShow(placementId, info),
                 info => listener?.onInterstitialAdClose(placementId, info));
         }

@@ -117,7 +117,7 @@ namespace AnyThinkAds.Api
         {
             ATNativeItemProperty box = view?.config?.parentProperty;
             string where = box == null ? "" : " rect=" + box.x + "," + box.y + "," + box.width + "x" + box.height;
-            if (slots.Show(placementId, where, info => listener?.onAdImpressed(placementId, info)))
+            if (slots.Show(placementId, where, info => listener?.onAdClicked(placementId, info), info => listener?.onAdImpressed(placementId, info)))
             {
                 rendered[placementId ?? ""] = view;
             }

@@ -46,6 +46,7 @@ namespace AnyThinkAds.Api
         public void showAd(string placementId)
         {
             slots.Show(placementId, "",
+                info => listener?.onRewardedVideoAdPlayClicked(placementId, info),
                 info => listener?.onRewardedVideoAdPlayStart(placementId, info),
                 info => listener?.onRewardedVideoAdPlayEnd(placementId, info),
                 info => listener?.onReward(placementId, info),

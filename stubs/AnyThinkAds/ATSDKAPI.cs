@@ -22,6 +22,8 @@ namespace AnyThinkAds.Api
         public static bool fillsEnabled = true;
         public static string failCode = "4001";
         public static string failMessage = "no fill";
+        // Test switch: when true, the user taps each ad shown, right after it appears.
+        public static bool userClicks;
         // One entry per ad shown, in order (the same facts as the "[ad] ... shown" line).
         public static readonly List<(string Type, string PlacementId, double Price)> shownAds = new List<(string, string, double)>();
 
@@ -114,6 +116,7 @@ namespace AnyThinkAds.Api
             AdSlots.ClearAll();
             ATNativeAd.Instance.ClearRendered();
             fillsEnabled = true;
+            userClicks = false;
             Channel = null;
         }
 
@@ -200,9 +203,16 @@ namespace AnyThinkAds.Api
             });
         }
 
-        // Shows a ready ad: prints where it would be, then plays the steps one per frame. Not ready: nothing.
-        public bool Show(string placementId, string where, params Action<ATCallbackInfo>[] steps)
+        // Shows a ready ad: prints where it would be, then plays the steps one per frame, the click after
+        // the first when the user taps ads. Not ready: nothing.
+        public bool Show(string placementId, string where, Action<ATCallbackInfo> click, params Action<ATCallbackInfo>[] steps)
         {
+            if (ATSDKAPI.userClicks)
+            {
+                List<Action<ATCallbackInfo>> withClick = new List<Action<ATCallbackInfo>>(steps);
+                withClick.Insert(1, click);
+                steps = withClick.ToArray();
+            }
             Slot slot = Get(placementId);
             if (!slot.ready)
             {
