@@ -121,25 +121,23 @@ public static class Program
     }
 
     /// <summary>
-    /// The active flag, then the texts, inputs, toggles and bar sizes under an object.
+    /// The active flag, then the texts, inputs, toggles and bar sizes of an object and those under it.
     /// </summary>
     public static string Show(Transform t, string path, bool hidden = false)
     {
         StringBuilder sb = new StringBuilder();
         if (path == "")
         {
-            sb.Append(t.name).Append(t.gameObject.activeInHierarchy ? " active\n" : " inactive\n");
+            sb.Append(t.name).Append(t.gameObject.activeInHierarchy ? " active" : " inactive");
+            string own = Describe(t);
+            sb.Append(own == null ? "" : ": " + own).Append('\n');
         }
         for (int i = 0; i < t.childCount; i++)
         {
             Transform child = t.GetChild(i);
             string name = path + child.name;
             bool childHidden = hidden || !child.gameObject.activeSelf;
-            string shown = child.GetComponent<Text>() != null ? "\"" + child.GetComponent<Text>().text + "\""
-                : child.GetComponent<InputField>() != null ? "input \"" + child.GetComponent<InputField>().text + "\""
-                : child.GetComponent<Toggle>() != null ? (child.GetComponent<Toggle>().isOn ? "on" : "off")
-                : child.GetComponent<Scrollbar>() != null ? "bar " + child.GetComponent<Scrollbar>().size.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)
-                : null;
+            string shown = Describe(child);
             if (shown != null)
             {
                 sb.Append("  ").Append(name).Append(childHidden ? " (hidden): " : ": ").Append(shown).Append('\n');
@@ -147,5 +145,26 @@ public static class Program
             sb.Append(Show(child, name + "/", childHidden));
         }
         return sb.ToString();
+    }
+
+    private static string Describe(Transform t)
+    {
+        if (t.GetComponent<Text>() != null)
+        {
+            return "\"" + t.GetComponent<Text>().text + "\"";
+        }
+        if (t.GetComponent<InputField>() != null)
+        {
+            return "input \"" + t.GetComponent<InputField>().text + "\"";
+        }
+        if (t.GetComponent<Toggle>() != null)
+        {
+            return t.GetComponent<Toggle>().isOn ? "on" : "off";
+        }
+        if (t.GetComponent<Scrollbar>() != null)
+        {
+            return "bar " + t.GetComponent<Scrollbar>().size.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+        }
+        return null;
     }
 }

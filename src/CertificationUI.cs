@@ -51,6 +51,8 @@ public class CertificationUI : MonoBehaviour
             tips.gameObject.SetActive(true);
             return;
         }
+
+        VerifySuccess(null);
     }
 
     private void VerifyFail(string obj)

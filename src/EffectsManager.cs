@@ -69,7 +69,7 @@ public class EffectsManager : MonoBehaviour
     public void PlayAddCoinTextEffect(Transform parent, int value)
     {
         GameObject moneyText = Instantiate(moneyTextPrefab, parent);
-        moneyText.GetComponentInChildren<Text>().text = "+" + value;
+        moneyText.GetComponent<Text>().text = "+" + value;
         LeanTweenExt.LeanMoveLocalY(moneyText, moneyText.transform.localPosition.y + 100f, 1f);
         AudioCtrl.GetInstance().PlayRewardAudio();
         Destroy(moneyText, 1f);

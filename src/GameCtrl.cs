@@ -246,12 +246,14 @@ public class GameCtrl : MonoBehaviour
     
     public void OpenRedPacketUI(UIParams cyp = null)
     {
-        redPacketUI.SetActive(false);
+        redPacketUI.SetActive(true);
+        redPacketUI.GetComponent<RedPacketUI>().InitData(cyp);
     }
     
     public void OpenRedPacketUI(int index,Action action = null)
     {
         redPacketUI.SetActive(true);
+        redPacketUI.GetComponent<RedPacketUI>().InitData(index, action);
     }
     
     public void CloseRedPacketUI()
@@ -321,6 +323,7 @@ public class GameCtrl : MonoBehaviour
     public void OpenReceiveUI(string jo,bool isSpecial = false)
     {
         receiveCompleteUI.SetActive(true);
+        receiveCompleteUI.GetComponent<ReceiveCompleteUI>().Init(jo, isSpecial);
     }
     
     

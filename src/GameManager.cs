@@ -169,6 +169,7 @@ public class GameManager : MonoBehaviour {
                 }
                 this.gameData.finger_tap.Add(receData);
             }
+            AccelerateManager.GetInstance().InitPopupReward(true);
             for(int j = 0; j < err["wheel_term"].Count; j++) {
                 GameData.Wheel wheelNode = new GameData.Wheel();
                 wheelNode.downValue = err["wheel_term"][j][0].ToInt();

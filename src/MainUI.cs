@@ -69,8 +69,12 @@ public class MainUI : MonoBehaviour {
         // matters.
         GameManager.GetInstance().score = CacheDataMgr.GetInstance().GetInt("cur_score", 0);
         gameData = GameManager.GetInstance().GetGameData();
+        SetBubble();
 
         BubblePlayAnimation();
+
+        SetTimeDown();
+        InvokeRepeating("StartTimeDown", 1f, 1f);
 
         InitLevelData(GameManager.GetInstance().lv);
 

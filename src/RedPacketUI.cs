@@ -101,6 +101,8 @@ public class RedPacketUI : MonoBehaviour
     private void VideoRedPacketSuccess(JSONObject json)
     {
         isAd = true;
+        _action?.Invoke();
+        GameCtrl.GetInstance().CloseRedPacketUI();
     }
 
     private void Success(JSONObject js)

@@ -42,6 +42,7 @@ public static class Game
             }
         }
         AnyThinkAds.Api.ATSDKAPI.Reset();
+        TalkingDataGA.events.Clear();
         FrameDriver.LoadScene(Scene.Build());
         FrameDriver.Step();
         errors = FrameDriver.ExceptionCount;
