@@ -28,7 +28,7 @@ public static class Scene
         Panel<MainUI>(canvas, "MainUI", false);
         GameObject loading = Child(canvas, "LoadingUI");
         Child(loading, "progress").AddComponent<Scrollbar>().size = 0;
-        Child(canvas, "WithdrawUI").SetActive(false);
+        Panel<ImgIcon>(canvas, "WithdrawUI", false);
         Child(canvas, "TurntableUI").SetActive(false);
         Panel<CertificationUI>(canvas, "CertificationUI", false).tips.SetActive(false);
         Child(canvas, "WXLoadingUI").SetActive(false);
@@ -48,6 +48,18 @@ public static class Scene
             money.transform.SetParent(main.withdrawObj.transform, false);
         }
         main.hand.SetActive(false);
+        main.taskBtn.gameObject.AddComponent<ButtonClickInterval>();
+        main.redMethodBtn.gameObject.AddComponent<ButtonClickInterval>();
+        main.clickToReceiveBtn.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -700);
+        main.clickToReceiveBtn.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+        GameObject guideMask = Child(canvas, "guideMask");
+        guideMask.AddComponent<Image>();
+        guideMask.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1920);
+        guideMask.AddComponent<EventPermeate>().target1 = main.clickToReceiveBtn.gameObject;
+        guideMask.SetActive(false);
+        GameObject clearEffect = Child(canvas, "clearEffect");
+        clearEffect.AddComponent<ParticleSystem>();
+        clearEffect.AddComponent<AutoDestroyParticle>();
         main.receiveScroll.gameObject.SetActive(false);
         foreach (RandomRewardBtn bubble in main.bubbleArr)
         {
@@ -137,7 +149,9 @@ public static class Scene
     {
         GameObject prefab = new GameObject("AudioCtrl");
         prefab.tag = "AudioCtrl";
-        Wire(prefab.AddComponent<AudioCtrl>());
+        AudioCtrl audio = prefab.AddComponent<AudioCtrl>();
+        Wire(audio);
+        audio.onClickAS.clip = AudioClip.CreateBlank("click", 0.2f);
         return prefab;
     }
 

@@ -191,6 +191,7 @@ public static class UnityBridge
             {
                 throw new InvalidOperationException("bridge reply has no receiver: no active object named MySentManager");
             }
+            Debug.Log("[bridge] reply " + text);
             target.SendMessage("OnMessageReceive", text);
         });
     }

@@ -81,7 +81,8 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable
+    // A pointer click on an active, interactable button invokes onClick.
+    public class Button : Selectable, UnityEngine.EventSystems.IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -91,6 +92,14 @@ namespace UnityEngine.UI
         readonly ButtonClickedEvent clicked = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick => clicked;
+
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+            {
+                clicked.Invoke();
+            }
+        }
     }
 
     public class Scrollbar : Selectable
