@@ -56,8 +56,7 @@ public static class Program
         switch (words[0])
         {
             case "tap":
-                string[] cell = (words[1] + " " + (words.Length > 2 ? words[2] : "")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                Star star = GameManager.GetInstance().StarList[int.Parse(cell[0]), int.Parse(cell[1])];
+                Star star = GameManager.GetInstance().StarList[int.Parse(words[1]), int.Parse(words[2])];
                 if (star == null)
                 {
                     return "no tile there\n";

@@ -40,7 +40,7 @@ public class BoardTests
 
     private static void Tap(int row, int col)
     {
-        Assert.Equal("", Program.Run(new[] { "tap", row + " " + col }));
+        Assert.Equal("", Program.Run(new[] { "tap", row.ToString(), col.ToString() }));
     }
 
     /// <summary>
