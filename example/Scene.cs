@@ -168,10 +168,12 @@ public static class Scene
                 continue;
             }
             Type type = field.FieldType;
-            if (type.IsArray && Make(type.GetElementType(), component.gameObject, field.Name + 0) != null)
+            object first = type.IsArray ? Make(type.GetElementType(), component.gameObject, field.Name + 0) : null;
+            if (first != null)
             {
                 Array array = Array.CreateInstance(type.GetElementType(), 4);
-                for (int i = 0; i < 4; i++)
+                array.SetValue(first, 0);
+                for (int i = 1; i < 4; i++)
                 {
                     array.SetValue(Make(type.GetElementType(), component.gameObject, field.Name + i), i);
                 }
