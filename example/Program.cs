@@ -46,6 +46,10 @@ public static class Program
         Environment.SetEnvironmentVariable("UNITY_HOSTS", "config.example=" + new Uri(url).Authority);
         FrameDriver.LoadScene(Scene.Build());
         FrameDriver.Step();
+        if (Environment.GetEnvironmentVariable("GAME_APPROVE") == "0")
+        {
+            GameManager.GetInstance().isApprove = false;
+        }
     }
 
     /// <summary>
@@ -79,6 +83,8 @@ public static class Program
                 return "";
             case "show":
                 return Show(Find(words[1]).transform, "");
+            case "board":
+                return Board();
             default:
                 return "unknown command: " + words[0] + "\n";
         }
@@ -120,7 +126,7 @@ public static class Program
     }
 
     /// <summary>
-    /// The active flag, then the texts, inputs, toggles and bar sizes of an object and those under it.
+    /// The active flag, then the texts, inputs, toggles, bar sizes and buttons of an object and those under it.
     /// </summary>
     public static string Show(Transform t, string path, bool hidden = false)
     {
@@ -146,6 +152,25 @@ public static class Program
         return sb.ToString();
     }
 
+    /// <summary>
+    /// The grid, row 0 first: each tile's colour tag by its first letter, '.' for an empty cell.
+    /// </summary>
+    public static string Board()
+    {
+        GameManager game = GameManager.GetInstance();
+        StringBuilder sb = new StringBuilder();
+        for (int row = 0; row < game.MAX_ROW; row++)
+        {
+            for (int col = 0; col < game.MAX_COL; col++)
+            {
+                Star star = game.StarList[row, col];
+                sb.Append(star == null ? '.' : star.gameObject.tag[0]);
+            }
+            sb.Append('\n');
+        }
+        return sb.ToString();
+    }
+
     private static string Describe(Transform t)
     {
         if (t.GetComponent<Text>() != null)
@@ -163,6 +188,10 @@ public static class Program
         if (t.GetComponent<Scrollbar>() != null)
         {
             return "bar " + t.GetComponent<Scrollbar>().size.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+        }
+        if (t.GetComponent<Button>() != null)
+        {
+            return "button";
         }
         return null;
     }
