@@ -87,6 +87,7 @@ public bool IsLoading(){
             ADManager.GetInstance().SetRewardTraceUUID(Constant.GetTransId());
          paramMap.Add("UserExtraData", ADManager.GetInstance().reward_trace_uuid);
         ATRewardedVideo.Instance.loadVideoAd(AdUtils.GetAdSlotId(EnumClass.AdType.reward), paramMap);
+        updateRequestNum(RewardAdEcpmGroupMgr.getInstance());
 
          MySentManager.GetInstance().reportAppLog("report_rewardad_start_request", "topon","rewardecpm",ADManager.GetInstance().adSlot.reward_slot_id, "RewardAd");
 
@@ -141,6 +142,7 @@ public bool IsLoading(){
         public void onRewardedVideoAdLoaded (string placementId) {
             Debug.Log("Developer onRewardedVideoAdLoaded------");
             AdController.GetInstance().rewardAd.setLoadSuccess(true);
+            AdController.GetInstance().rewardAd.setLastRealEcpm(AdController.GetInstance().rewardAd.checkAdStatus().adsource_price);
             
             
             MySentManager.GetInstance().reportAppLog("report_rewardad_loaded", "topon","rewardecpm",ADManager.GetInstance().adSlot.reward_slot_id, "RewardAd");

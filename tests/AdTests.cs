@@ -224,9 +224,9 @@ public class AdTests
         Game.SignIn();
         Assert.NotNull(EcpmDataMgr.instance.rewardJson);
 
-        // reward.json: levels 1000,500,300,200,180,...; start at position 3.
+        // reward.json: levels 1000,500,300,200,180,...; start at position 3. A fill records its
+        // price, and the next load steps up from it: two positions once a request is counted.
         Assert.Equal(300, NextRewardGroup());
-        SharedPreUtils.GetInstance().putFloat("ad_loader_load_real_ecpm_reward", 190);
         Assert.Equal(1000, NextRewardGroup());
         ATSDKAPI.fillsEnabled = false;
         Assert.Equal(1000, NextRewardGroup());
@@ -234,9 +234,12 @@ public class AdTests
         Assert.Equal(300, NextRewardGroup());
         SharedPreUtils.GetInstance().putstring("last_request_time_key_reward", (Constant.GetTimeStamp(true) - 601000).ToString());
         Assert.Equal(500, NextRewardGroup());
+        Assert.Equal(300, NextRewardGroup());
+        ATSDKAPI.fillsEnabled = true;
+        Assert.Equal(200, NextRewardGroup());
+        Assert.Equal(500, NextRewardGroup());
 
         // The interstitial keeps its own tier (instl.json starts at position 3: 200).
-        ATSDKAPI.fillsEnabled = true;
         Ads.interAd.LoadInterAd();
         FrameDriver.Step();
         Ads.ShowInterAd();
@@ -248,7 +251,7 @@ public class AdTests
     {
         Game.SignIn();
         Assert.Equal(300, NextRewardGroup());
-        Assert.Equal(120, NextRewardGroup());
+        Assert.Equal(1000, NextRewardGroup());
         SharedPreUtils.GetInstance().putstring("diff_day_key_reward", (Constant.GetTimeStamp(true) - 86400000L).ToString());
         Assert.Equal(300, NextRewardGroup());
 
