@@ -60,8 +60,8 @@ public class AdController
                 if (fullScreenCallBack!=null)
                 {
                     fullScreenCallBack(data);
-                    fullScreenAd.LoadFullScreenAd();
                 }
+                fullScreenAd.LoadFullScreenAd();
             }
             if (data["adType"].ToString().Replace("\"","")==AdType.reward.ToString())
             {

@@ -137,6 +137,9 @@ public class AdLoaderBase
     // / </summary>
     protected void resetLocalState()
     {
+        lastRealEcpm = 0;
+        lastEcpmGroupName = 0;
+        isLoadSuccess = false;
         SharedPreUtils.GetInstance().remove(this.getLocalAdLoaderLastRealEcpmKey());
         SharedPreUtils.GetInstance().remove(this.getLocalAdLoaderLoadSuccessKey());
         SharedPreUtils.GetInstance().remove(this.getLocalLastEcpmGroupNameKey());

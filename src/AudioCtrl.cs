@@ -47,8 +47,8 @@ public class AudioCtrl : MonoBehaviour
         var audio = Instantiate(effectsAS, transform);
         audio.clip = reward;
         audio.Play();
-        // Destroy targets the cloned AudioSource component, not its GameObject.
-        Destroy(audio, audio.clip.length);
+        // Destroy targets the clone's whole GameObject, not only its AudioSource.
+        Destroy(audio.gameObject, audio.clip.length);
     }
 
     public void PlayWinAudio()
@@ -60,7 +60,7 @@ public class AudioCtrl : MonoBehaviour
         var audio = Instantiate(effectsAS, transform);
         audio.clip = win;
         audio.Play();
-        Destroy(audio, audio.clip.length);
+        Destroy(audio.gameObject, audio.clip.length);
     }
 
     public void PlayClearAudio()
@@ -74,7 +74,7 @@ public class AudioCtrl : MonoBehaviour
         audio.Play();
         // Clear, combo and select sounds are destroyed after a fixed 1 second, so a longer clip
         // gets cut off.
-        Destroy(audio, 1);
+        Destroy(audio.gameObject, 1);
     }
 
     /// <summary>
@@ -89,7 +89,7 @@ public class AudioCtrl : MonoBehaviour
         var audio = Instantiate(effectsAS, transform);
         audio.clip = combos[index];
         audio.Play();
-        Destroy(audio, 1);
+        Destroy(audio.gameObject, 1);
     }
 
     public void PlaySelectAudio()
@@ -101,6 +101,6 @@ public class AudioCtrl : MonoBehaviour
         var audio = Instantiate(effectsAS, transform);
         audio.clip = select;
         audio.Play();
-        Destroy(audio, 1);
+        Destroy(audio.gameObject, 1);
     }
 }

@@ -278,7 +278,7 @@ public class GameCtrl : MonoBehaviour
     
     public void SetLoadingProgress(float p)
     {
-        loadingUI.transform.GetComponentInChildren<Scrollbar>().size = p;
+        loadingUI.transform.GetComponentInChildren<Scrollbar>(true).size = p;
     }
     
     public void OpenLuckyTurntableUI()

@@ -39,6 +39,8 @@ public class GameManager : MonoBehaviour {
     [HideInInspector]
     public int downTime;//倒计时
 
+    private Action<object> wxLoginListener;
+
     public GameData GetGameData()
     {
         return this.gameData;
@@ -161,9 +163,9 @@ public class GameManager : MonoBehaviour {
                     receData.acc_tips_state = int.Parse(err["finger_tap"][i][index + 1].ToString().Replace("\"","").Split('-')[0]);
                 } else {
                     // With a single "state-weight" entry, the state is applied when a roll from 0
-                    // to 99 is at or below the weight. For example, a weight of 30 succeeds on 31
-                    // of 100 rolls.
-                    if(UnityEngine.Random.Range(0,100) <= int.Parse(err["finger_tap"][i][1].ToString().Replace("\"","").Split('-')[1])) {
+                    // to 99 is below the weight. For example, a weight of 30 succeeds on 30 of 100
+                    // rolls.
+                    if(UnityEngine.Random.Range(0,100) < int.Parse(err["finger_tap"][i][1].ToString().Replace("\"","").Split('-')[1])) {
                         receData.acc_tips_state = int.Parse(err["finger_tap"][i][1].ToString().Replace("\"","").Split('-')[0]);
                     }
                 }
@@ -222,12 +224,12 @@ public class GameManager : MonoBehaviour {
 
     void WxBind()
     {
-        // While the account is unbound, the binding waits for the WX_LOGIN_SUCCESS event. A
-        // listener is added each time this branch runs.
+        // While the account is unbound, the binding waits for the WX_LOGIN_SUCCESS event. The
+        // listener is removed in OnDestroy.
         if(SharedPreUtils.GetInstance().getInt("isbindwx") == 0)
         {
             GameCtrl.GetInstance().OpenWXLoadingUI();
-            EventBus.GetInstance().AddListener(EventDef.WX_LOGIN_SUCCESS, (object p) =>
+            EventBus.GetInstance().AddListener(EventDef.WX_LOGIN_SUCCESS, wxLoginListener = (object p) =>
             {
                 RequestUtils.UserWxBind("user/wxbind", ((JSONObject)p)["code"].ToString(), (JSONObject res) => {
                     SharedPreUtils.GetInstance().putInt("isbindwx", 1);
@@ -280,7 +282,7 @@ public class GameManager : MonoBehaviour {
             EventBus.GetInstance().Emit("--refresh-money-count--", null);
             InitData();
             // The bar is animated from its current value to full over 1 second before play begins.
-            // StartGame also runs from CloseLoading, so it can run twice.
+            // StartGame also runs from CloseLoading; whichever bar ends first starts the game.
             LeanTween.value(GameCtrl.GetInstance().loadingUI, GameCtrl.GetInstance().GetLoadingProgress(), 1f, 1f).setOnUpdate((float val) => {
                 GameCtrl.GetInstance().SetLoadingProgress(val);
             }).setOnComplete(()=>{
@@ -306,6 +308,10 @@ public class GameManager : MonoBehaviour {
     
     void StartGame()
     {
+        if (GameCtrl.instance.mainUI.activeSelf)
+        {
+            return;
+        }
         GameCtrl.instance.mainUI.SetActive(true);
         // If no level has been saved yet, level 1 is used.
         lv = CacheDataMgr.GetInstance().GetInt("cur_lv", 1);
@@ -363,9 +369,8 @@ public class GameManager : MonoBehaviour {
 
     private GameObject GetRandomPrefab()
     {
-        // The integer Range excludes 4, so rand is only ever 0 to 3. The green case below is never
-        // reached.
-        int rand = UnityEngine.Random.Range(0, 4);
+        // The integer Range excludes 5, so rand is 0 to 4, one for each colour.
+        int rand = UnityEngine.Random.Range(0, 5);
         GameObject starPrefab = redStarPrefab;
 
         switch (rand)
@@ -458,6 +463,11 @@ public class GameManager : MonoBehaviour {
             Instantiate(Resources.Load<GameObject>("Prefabs/Audio/AudioCtrl"));
         }
         Register();
+    }
+
+    private void OnDestroy()
+    {
+        EventBus.GetInstance().RemoveListener(EventDef.WX_LOGIN_SUCCESS, wxLoginListener);
     }
 
     public void FingerShowOrHide(bool isShow) {

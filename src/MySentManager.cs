@@ -84,6 +84,7 @@ public class MySentManager : MonoBehaviour
     {
         _instance = this;
         gameObject.name = "MySentManager";
+        _strNativeTaskSuccessHandlerKey = AddMessageHandler(null, null, false);
     }
 
     /// <summary>
@@ -361,8 +362,7 @@ public class MySentManager : MonoBehaviour
 
         var jsonMsg = new JSONObject();
         jsonMsg.AddField("action_name", "requestInstallPersmission");
-        // Uses _strNativeTaskSuccessHandlerKey, which nothing in this class assigns, so no handler
-        // is registered for this reply.
+        // Uses _strNativeTaskSuccessHandlerKey, the persistent handler that Init registers.
         jsonMsg.AddField("handler", _strNativeTaskSuccessHandlerKey);
         jsonMsg.AddField("params_data", objData);
 
@@ -728,7 +728,7 @@ public class MySentManager : MonoBehaviour
         }
         Debug.Log($"SendPost, url: {url}, data: {data.ToString()}");
 
-        var unityWeb = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST);
+        using var unityWeb = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST);
         unityWeb.uploadHandler = uHandler;
         unityWeb.downloadHandler = new DownloadHandlerBuffer();
         unityWeb.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
@@ -838,7 +838,7 @@ public class MySentManager : MonoBehaviour
     {
         // Time.time is in seconds; for example 0.0421 s × 1000 rounds up to a logged 43 ms.
         var startTime = Time.time;
-        var unityWeb = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET);
+        using var unityWeb = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET);
         unityWeb.downloadHandler = new DownloadHandlerTexture();
 
         yield return unityWeb.SendWebRequest();

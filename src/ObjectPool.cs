@@ -48,6 +48,7 @@ public class ObjectPool : MonoBehaviour {
 
         // 取出要使用的物体，并设置位置和角度，然后激活该物体
         GameObject newObj = pool[go.name].Dequeue();
+        newObj.transform.SetParent(parent);
         newObj.SetActive(true);
         // In local space only the position is local; rotation is always set in world space.
         if (space == Space.World)

@@ -75,7 +75,7 @@ public bool IsLoading(){
 
         // Reads playerInfo.group only after the null check on playerInfo; the UserId line below
         // reads playerInfo.token with no such check.
-        if (GameManager.GetInstance().GetGameData().playerInfo != null&& Constant.IsNullStr(GameManager.GetInstance().GetGameData().playerInfo.group)){
+        if (GameManager.GetInstance().GetGameData().playerInfo != null&& !Constant.IsNullStr(GameManager.GetInstance().GetGameData().playerInfo.group)){
             ATSDKAPI.setChannel(Constant.GetGroup(GameManager.GetInstance().GetGameData().playerInfo.group));
         }
             

@@ -50,7 +50,9 @@ public class Star : MonoBehaviour
     public void Clear()
     {
         LeanTweenExt.LeanScale(transform, Vector3.zero, 0.3f);
-        // Only the Star component is destroyed, so the GameObject stays to finish the scale-out.
+        // The Star component goes at once, so its cell reads as empty; the GameObject stays to
+        // finish the scale-out and is destroyed after it.
         Destroy(this);
+        Destroy(gameObject, 0.3f);
     }
 }

@@ -48,6 +48,7 @@ public class AdTests
         FrameDriver.Run(0.5f);
 
         Assert.Equal(1, Shown("rewarded"));
+        Assert.Equal("huawei", ATSDKAPI.Channel);
         Assert.Equal(100, result["reward"].ToInt());
         Assert.Equal(1, Game.Data.data.cur_ad_count);
         JsonObject posted = Posted(GameServer.Rewards)[rewards];
@@ -207,6 +208,12 @@ public class AdTests
 
         Assert.Equal(1, Shown("fullvideo"));
         Assert.Equal(1, completed);
+        Assert.True(Ads.fullScreenAd.AdvPlaIsRead());
+
+        // Shown with no callback, its close reloads too.
+        Ads.ShowFullScreenAd();
+        FrameDriver.Run(0.2f);
+        Assert.Equal(2, Shown("fullvideo"));
         Assert.True(Ads.fullScreenAd.AdvPlaIsRead());
         Assert.Equal(0, Game.Errors);
     }

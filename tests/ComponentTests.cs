@@ -200,7 +200,7 @@ public class ComponentTests
         GameObject prefab = EffectsManager.GetInstance().coinPrefab;
         pool.Preload(prefab, 2, GameCtrl.GetInstance().canvas.transform);
 
-        GameObject coin = pool.GetObject(prefab, new Vector3(10, 20, 0), Quaternion.Euler(0, 0, 30), null);
+        GameObject coin = pool.GetObject(prefab, new Vector3(10, 20, 0), Quaternion.Euler(0, 0, 30), GameCtrl.GetInstance().canvas.transform);
         Assert.True(coin.activeSelf);
         Assert.Equal(GameCtrl.GetInstance().canvas.transform, coin.transform.parent);
         Assert.Equal(new Vector3(10, 20, 0), coin.transform.position);
@@ -222,6 +222,7 @@ public class ComponentTests
     {
         Game.SignIn();
         AudioCtrl audio = AudioCtrl.GetInstance();
+        int children = audio.transform.childCount;
         AudioSource[] Playing(AudioClip clip) => audio.gameObject.GetComponentsInChildren<AudioSource>(true).Where(s => s.clip == clip && s.isPlaying).ToArray();
 
         audio.PlayWinAudio();
@@ -235,6 +236,7 @@ public class ComponentTests
         }
         FrameDriver.Run(1.1f);
         Assert.Empty(audio.gameObject.GetComponentsInChildren<AudioSource>(true).Where(s => s.clip == audio.win));
+        Assert.Equal(children, audio.transform.childCount);
 
         int sources = audio.gameObject.GetComponentsInChildren<AudioSource>(true).Length;
         audio.win = null;

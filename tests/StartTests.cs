@@ -114,12 +114,20 @@ public class StartTests
         {
             Assert.NotNull(GameServer.Players[Data.token].wx_code);
         }
+        // The bar after the binding ends without starting the game again.
+        FrameDriver.Run(7f);
+        Assert.Equal(100, GameManager.GetInstance().starGrid.gameObject.GetComponentsInChildren<Star>(true).Length);
+        Assert.Equal(0, Game.Errors);
 
         Game.Load(keepPrefs: true);
         Assert.False(GameCtrl.GetInstance().wXLoadingUI.activeSelf);
         Assert.True(GameCtrl.GetInstance().loadingUI.activeSelf);
         FrameDriver.Run(0.5f);
         Assert.InRange(Game.Find("Canvas/LoadingUI/progress").GetComponent<Scrollbar>().size, 0.05f, 0.99f);
+        // The login's bar and CloseLoading's both end; the board is made once.
+        FrameDriver.Run(9f);
+        Assert.Equal(100, GameManager.GetInstance().starGrid.gameObject.GetComponentsInChildren<Star>(true).Length);
+        Assert.Equal(0, Game.Errors);
     }
 
     [Fact]

@@ -93,7 +93,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
@@ -120,6 +120,13 @@ namespace UnityEngine.Networking
         {
             this.url = url;
             this.method = method;
+        }
+
+        // Lets go of the handlers and the data they hold.
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
         }
 
         public void SetRequestHeader(string name, string value)
