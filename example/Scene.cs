@@ -47,6 +47,8 @@ public static class Scene
         {
             money.transform.SetParent(main.withdrawObj.transform, false);
         }
+        main.midLevelLab.transform.SetParent(main.midLabs.transform, false);
+        main.midTargetLab.transform.SetParent(main.midLabs.transform, false);
         main.hand.SetActive(false);
         main.taskBtn.gameObject.AddComponent<ButtonClickInterval>();
         main.redMethodBtn.gameObject.AddComponent<ButtonClickInterval>();

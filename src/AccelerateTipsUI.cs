@@ -71,12 +71,11 @@ public class AccelerateTipsUI : MonoBehaviour
                 tipObj.SetActive(false);
                 tipsTypeValueText.text = popupReward.rewards.ToString();
             }
-            else if (AccelerateManager.GetInstance().CurReceoveRewards.acc_tips_state == 0)
+            else if (AccelerateManager.GetInstance().CurReceoveRewards.acc_tips_state == 0 || AccelerateManager.GetInstance().CurReceoveRewards.acc_tips_state == 2)
             {
                 tipObj.SetActive(true);
                 redOrProObj.SetActive(false);
-                // State 0 changes the sprite only while rewards remain. State 2 matches neither
-                // branch and leaves both objects as they were.
+                // States 0 and 2 (acceleration) change the sprite only while rewards remain.
                 if (GameManager.GetInstance().GetGameData().data.cur_receive_count < GameManager.GetInstance().GetGameData().finger_tap.Count)
                 {
                     contentImg.sprite = contentSp[1];

@@ -13,6 +13,7 @@ public class LoginUI : MonoBehaviour
     void Start()
     {
         loginBtn.onClick.AddListener(OnClickLoginBtn);    
+        exitBtn.onClick.AddListener(OnClickExitBtn);
     }
 
     private void OnClickExitBtn()

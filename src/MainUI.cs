@@ -313,7 +313,7 @@ public class MainUI : MonoBehaviour {
         LeanTween.moveX(endReward, 0, 1).setOnComplete(() =>
         {
 
-            LeanTween.alpha(endReward, -1080, 1).setOnComplete(() =>
+            LeanTween.moveX(endReward, -1080, 1).setOnComplete(() =>
             {
                 endReward.GetComponent<RectTransform>().anchoredPosition = new Vector2(1080, 0);               
             });
@@ -397,8 +397,8 @@ public class MainUI : MonoBehaviour {
     }
     public void InitMidData(object lv) {
         // lv arrives boxed from the event bus. The stars are only created after the level banner
-        // has slid in and faded, and the banner is then parked off-screen at x = 1080 for the next
-        // use.
+        // has slid in and faded, and the banner is then parked off-screen at x = 1080, opaque
+        // again, for the next use.
         InitLevelData((int)lv);
 
         midLevelLab.text = string.Format("关卡{0}", lv.ToString());
@@ -407,6 +407,7 @@ public class MainUI : MonoBehaviour {
         { 
             LeanTween.alpha(midLabs, 0, 1).setOnComplete(()=> { 
                 midLabs.GetComponent<RectTransform>().anchoredPosition = new Vector2(1080, 0);
+                LeanTween.alpha(midLabs, 1, 0);
                 GameManager.GetInstance().CreateStarList();    
             });
         });
@@ -417,6 +418,7 @@ public class MainUI : MonoBehaviour {
     }
 
     private void SetBubble(object obj = null) {
+        bubbleList.Clear();
         int showBubbleCount = 0;
         // Show at most one bubble per slot in bubbleArr, and never more than the configured
         // bubbles still left. If none are left the count is zero or negative and the loop does not
@@ -443,8 +445,9 @@ public class MainUI : MonoBehaviour {
             bubbleList.Add(bubble);
         }
 
-        // Each call starts another repeating RefreshBubbleTime without cancelling the one before.
-        // Several resets therefore tick the timers more than once per second.
+        // The repeating RefreshBubbleTime of an earlier call is cancelled, so the timers tick once
+        // per second however often the bubbles are reset.
+        CancelInvoke("RefreshBubbleTime");
         InvokeRepeating("RefreshBubbleTime", 0f, 1f);
 
     }
@@ -459,12 +462,12 @@ public class MainUI : MonoBehaviour {
                     // The next timer always reads offset +2 from cur_bubble_count, whatever the
                     // slot index is. The guard uses >= on the sum with the array length, and the
                     // branch in SetBubble uses >.
-                    bubbleList[i].downtime = gameData.config.bubbles[gameData.data.cur_bubble_count + 2];
+                    bubbleList.Find(b => b.index == i).downtime = gameData.config.bubbles[gameData.data.cur_bubble_count + 2];
                 }
                 else
                 {
                     //已到配置文件最后一个出现时间，不再出现新的红包球
-                    bubbleList.Remove(bubbleList[i]);
+                    bubbleList.Remove(bubbleList.Find(b => b.index == i));
                     GameManager.GetInstance().FingerShowOrHide(false);
                 }
             }
@@ -477,15 +480,14 @@ public class MainUI : MonoBehaviour {
         {
             if (gameData.config.bubbles.Count >= gameData.data.cur_bubble_count)
             {
-                // bubbleList[i] drives bubbleArr[i], so bubbleList must never be longer than
-                // bubbleArr.
+                // Each entry drives the bubble of its slot index, so removing one moves no other.
                 for (int i = 0; i < bubbleList.Count; i++)
                 {
                     bubbleList[i].downtime -= 1;
                     if (bubbleList[i].downtime <= 0)
                     {
                         if (!GameManager.GetInstance().isApprove) {
-                            bubbleArr[i].gameObject.SetActive(true);
+                            bubbleArr[bubbleList[i].index].gameObject.SetActive(true);
                         }                      
                     }
                 }
@@ -498,7 +500,7 @@ public class MainUI : MonoBehaviour {
     private void BubblePlayAnimation()
     {
         
-        LeanTween.delayedCall(2.5f,()=> {
+        LeanTween.delayedCall(gameObject,2.5f,()=> {
             if (bubbleArr.Length > 0)
             {
                 Constant.StartSwayAnimation(bubbleArr[UnityEngine.Random.Range(0, bubbleArr.Length)].gameObject);

@@ -61,7 +61,7 @@ public class ReceiveCompleteUI : MonoBehaviour
     private void OnClickSureBtn()
     {
         DoClose();
-        // int.Parse needs price to be set by the two-argument Init and to hold a whole number.
+        // int.Parse needs price to be set by Init and to hold a whole number.
         GameManager.GetInstance().GetGameData().data.total_packet += int.Parse(price);
         GameCtrl.GetInstance().CloseReceiveUI();
     }
@@ -74,9 +74,11 @@ public class ReceiveCompleteUI : MonoBehaviour
 
     public void Init(string jo)
     {
-        // This overload shows the fixed amounts 50 and 60 with its own layout.
+        // This overload shows the fixed amounts 50 and 60 with its own layout; confirming adds
+        // the 50 shown.
         textReceiveNum.text = 50.ToString();
         goldBullionText.text = 60.ToString();
+        price = textReceiveNum.text;
         SetContextSize();
 
     }
@@ -84,10 +86,11 @@ public class ReceiveCompleteUI : MonoBehaviour
     private void DoClose()
     {
         // Requires a child named "dlg", which shrinks to zero over 0.3 seconds before the close
-        // call.
+        // call, and is back at full size for the next opening.
         LeanTween.scale(transform.Find("dlg").gameObject, Vector3.zero, 0.3f).setOnComplete(() =>
         {
             GameCtrl.GetInstance().CloseReceiveUI();
+            transform.Find("dlg").localScale = Vector3.one;
         });
     }
 

@@ -172,6 +172,8 @@ public class BoardTests
         Assert.Equal("第2关", Game.Main.curLvText.text);
         Assert.Equal("3000", Game.Main.targetScoreText.text);
         Assert.NotNull(Grid.StarList[0, 9]);
+        // The level banner faded out at the first level and is opaque again for the second.
+        Assert.Equal(1f, Game.Main.midLevelLab.color.a);
         Assert.Equal(0, Game.Errors);
     }
 

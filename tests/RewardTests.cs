@@ -128,7 +128,15 @@ public class RewardTests
         Assert.False(ctrl.accelerateTipsUI.activeSelf);
         Assert.Null(ATNativeAd.Instance.RenderedView("b_stub_flow"));
 
-        // The layout follows the current tap reward: state 0 shows the tip sprite.
+        // The layout follows the current tap reward: state 2 (acceleration) shows the tip.
+        Game.Data.finger_tap[0].acc_tips_state = 2;
+        acc().InitPopupReward(true);
+        ctrl.OpenAccelerateTipsUI(new ReceiveRewards { acc_tips_state = 1, rewards = 9 });
+        Assert.True(tips.tipObj.activeSelf);
+        Assert.False(tips.redOrProObj.activeSelf);
+        Click("Canvas/AccelerateTipsUI/sureBtn");
+
+        // State 0 shows the tip sprite too.
         Game.Data.finger_tap[0].acc_tips_state = 0;
         acc().InitPopupReward(true);
         FrameDriver.Run(0.5f);
@@ -193,6 +201,34 @@ public class RewardTests
         FrameDriver.Run(60f);
         Assert.True(Game.Main.bubbleArr[1].gameObject.activeSelf);
         Assert.False(Game.Main.bubbleArr[2].gameObject.activeSelf);
+
+        // Those were the last two: each bubble taken stays gone, and the other keeps its slot.
+        for (int i = 0; i < 2; i++)
+        {
+            Click("Canvas/MainUI/bubbleParent/bubbleArr" + i + "/randomRewardBtn");
+            Click("Canvas/RedPacketUI/getBtn");
+            FrameDriver.Run(2f);
+            Assert.False(Game.Main.bubbleArr[0].gameObject.activeSelf);
+            Assert.Equal(i == 0, Game.Main.bubbleArr[1].gameObject.activeSelf);
+        }
+        Assert.Equal(5, Game.Data.data.cur_bubble_count);
+        Assert.Equal(0, Game.Errors);
+    }
+
+    [Fact]
+    public void ResettingTheBubblesStartsTheirTimesOnceMore()
+    {
+        Game.SignIn(approve: false);
+        EventBus.GetInstance().Emit("--reset-redpacket-time--", null);
+        EventBus.GetInstance().Emit("--reset-redpacket-time--", null);
+
+        // config.bubbles starts 5,10: one tick a second, however many resets.
+        FrameDriver.Run(2f);
+        Assert.False(Game.Main.bubbleArr[0].gameObject.activeSelf);
+        FrameDriver.Run(3.5f);
+        Assert.True(Game.Main.bubbleArr[0].gameObject.activeSelf);
+        Assert.False(Game.Main.bubbleArr[1].gameObject.activeSelf);
+        Assert.Equal(0, Game.Errors);
     }
 
     [Fact]
@@ -248,6 +284,7 @@ public class RewardTests
         Assert.Null(ATNativeAd.Instance.RenderedView("b_stub_flow"));
 
         ctrl.OpenReceiveUI("12");
+        Assert.Equal(Vector3.one, receive.dlg.transform.localScale);
         Assert.False(receive.extraObj.activeSelf);
         Assert.Equal("x 12", receive.textReceiveNum.text);
         Assert.Equal(new Vector2(0, -539), receive.dlg.GetComponent<RectTransform>().anchoredPosition);
@@ -256,6 +293,12 @@ public class RewardTests
         Assert.Equal(new Vector2(0, -960), receive.dlg.GetComponent<RectTransform>().anchoredPosition);
         receive.MovePos(false);
         Assert.Equal(new Vector2(0, -480), receive.dlg.GetComponent<RectTransform>().anchoredPosition);
+
+        // The one-argument Init shows 50, and confirming adds the 50 shown.
+        receive.Init("");
+        Assert.Equal("50", receive.textReceiveNum.text);
+        Click("Canvas/ReceiveCompleteUI/sureBtn");
+        Assert.Equal(80, Game.Data.data.total_packet);
         Assert.Equal(0, Game.Errors);
     }
 

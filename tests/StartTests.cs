@@ -262,6 +262,19 @@ public class StartTests
         login.SetActive(true);
         FrameDriver.Step();
 
+        bool quit = false;
+        Action onQuit = () => quit = true;
+        Application.quitting += onQuit;
+        try
+        {
+            Assert.Equal("", Program.Run(new[] { "click", "Canvas/LoginUI/exitBtn" }));
+        }
+        finally
+        {
+            Application.quitting -= onQuit;
+        }
+        Assert.True(quit);
+
         Assert.Equal("", Program.Run(new[] { "click", "Canvas/LoginUI/loginBtn" }));
 
         Assert.False(login.activeSelf);
