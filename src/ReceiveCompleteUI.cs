@@ -90,7 +90,7 @@ public class ReceiveCompleteUI : MonoBehaviour
         LeanTween.scale(transform.Find("dlg").gameObject, Vector3.zero, 0.3f).setOnComplete(() =>
         {
             GameCtrl.GetInstance().CloseReceiveUI();
-            transform.Find("dlg").localScale = Vector3.one;
+            dlg.transform.localScale = Vector3.one;
         });
     }
 
